@@ -18,7 +18,7 @@ namespace MetaWear.NETCore
             Scanner.Start(null, null);
             Scanner.OnResultReceived += Recieved;
 
-            var line0 = Console.ReadLine();
+            Console.ReadLine();
 
 
 

@@ -16,7 +16,7 @@ namespace MetaWear.NETCore
             Scanner.Start();
             Scanner.OnResultReceived += Recieved;
 
-            string jj = Console.ReadLine();
+            Console.ReadLine();
         }
 
         private static void Recieved(ScanResult obj)
