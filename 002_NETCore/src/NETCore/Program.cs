@@ -64,7 +64,6 @@ namespace MetaWear.NETCore
                 Console.WriteLine("Disconnecting ...");
                 await mwBoard.DisconnectAsync();
                 Console.WriteLine("Disconnected !");
-                mwBoard = null;
             }
             catch (Exception e)
             {

@@ -37,8 +37,7 @@ namespace MetaWear.NETCore
 
             try
             {
-                IMetaWearBoard board = null;
-                board = Application.GetMetaWearBoard(mac);
+                IMetaWearBoard board = Application.GetMetaWearBoard(mac);
 
                 try
                 {
@@ -51,7 +50,6 @@ namespace MetaWear.NETCore
                     Console.WriteLine("error:" + boardInitException.Message + " -->retry");
                     await board.InitializeAsync();
                     Console.WriteLine("Connected from retry !");
-                    boardInitException = null;
                 }
 
                 Thread.Sleep(3000);
@@ -70,13 +68,11 @@ namespace MetaWear.NETCore
 
                     gatt.Disconnect();
                     Console.WriteLine("Disconnected from Wrable C++!");
-                    gatt = null;
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine("error:" + ex.Message + " -->Wrable");
                 }
-                board = null;
             }
             catch(Exception ex)
             {
